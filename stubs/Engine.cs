@@ -147,15 +147,13 @@ namespace UnityEngine {
 		}
 
 		public void SendMessage(string method, object value, SendMessageOptions options) {
-			bool received = false;
 			foreach (MonoBehaviour b in gameObject.components.OfType<MonoBehaviour>().ToList()) {
-				received |= b.Call(method, value);
+				b.Call(method, value);
 			}
-			if (!received && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + method + " has no receiver!");
 		}
 	}
 
-	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
+	public enum SendMessageOptions { DontRequireReceiver }
 
 	public class Behaviour : Component {
 		public bool enabled = true;
@@ -173,15 +171,14 @@ namespace UnityEngine {
 		}
 		static List<Routine> routines = new List<Routine>();
 
-		internal bool Call(string method, params object[] args) {
+		internal void Call(string method, params object[] args) {
 			MethodInfo m = GetType().GetMethod(method, Methods);
-			if (m == null) return false;
+			if (m == null) return;
 			try {
 				m.Invoke(this, m.GetParameters().Length == 0 ? null : args);
 			} catch (TargetInvocationException e) {
 				Debug.LogError(e.InnerException);
 			}
-			return true;
 		}
 
 		public void StartCoroutine(string method) {

@@ -159,8 +159,6 @@ namespace UnityEngine {
 
 		public static Color white => new Color(1, 1, 1);
 		public static Color red => new Color(1, 0, 0);
-
-		public override string ToString() => $"RGBA({r:0.00}, {g:0.00}, {b:0.00}, {a:0.00})";
 	}
 
 	public static class Mathf {

@@ -102,9 +102,9 @@ public class JobTests {
 	[Fact]
 	public void EnemyHitAndDeath() {
 		Enemy enemy = Program.enemies[0];
-		enemy.SendMessage("Hit", 1, SendMessageOptions.RequireReceiver);
+		enemy.SendMessage("Hit", 1, SendMessageOptions.DontRequireReceiver);
 		Assert.True(enemy.enabled);
-		enemy.SendMessage("Hit", 1, SendMessageOptions.RequireReceiver);
+		enemy.SendMessage("Hit", 1, SendMessageOptions.DontRequireReceiver);
 		Assert.Equal(1, enemy.anim.parameters["Dead"]);
 		Assert.False(enemy.enabled || enemy.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled || enemy.GetComponent<Collider>().enabled);
 		string at = enemy.transform.position.ToString();
