@@ -92,6 +92,9 @@ public class Enemy : MonoBehaviour {
 			agent.enabled = false;
 			enabled = false;
 			GetComponent<Collider>().enabled = false;
+			if (targetHint >= 0) {
+				AIManager.Instance.hints[targetHint].tag = "Hint";
+			}
 		}
 	}
 
@@ -102,6 +105,7 @@ public class Enemy : MonoBehaviour {
 				if (targetHint >= 0) {
 					// Releases the old hint so other enemies can claim it.
 					AIManager.Instance.hints[targetHint].tag = "Hint";
+					targetHint = -1;
 				}
 
 				float bestDist = 999999.9f;

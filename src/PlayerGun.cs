@@ -43,8 +43,9 @@ public class PlayerGun : MonoBehaviour {
 				lastLootBox.Rumble();
 				itemPickupTimer += Time.deltaTime;
 				// Aiming at a crate within 1.2 units adds time until 1.5 s is reached. Looking
-				// away resets the timer and stops the rumble.
+				// away or picking up resets the timer and stops the rumble.
 				if(itemPickupTimer >= itemPickupTime){
+					itemPickupTimer = 0;
 					AudioManager.Instance.PlaySound("OpenLoot", hit.transform.position);
 					hit.transform.GetComponent<LootBox>().StopRumble();
 					// The crate's first child is the item offered.

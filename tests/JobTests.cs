@@ -142,7 +142,8 @@ public class JobTests {
 		Assert.Contains("Sound OpenLoot", log.ToString());
 		Has("inventory open");
 		Has("preview \"Rifle\\n");
-		Run("press 3", "point 0 0", "wait 7");
+		Run("press 3", "wait 7");
+		Assert.Equal(2, log.ToString().Split("Sound OpenLoot").Length);
 		Has("slots Pistol, Empty, Empty, Rifle, Empty, Empty");
 		Has("inventory closed");
 		Has("crates 1");
