@@ -85,7 +85,7 @@ public class Enemy : MonoBehaviour {
 
 	void Hit(int dmg) {
 		hp -= dmg;
-		if (hp < 0) {
+		if (hp <= 0) {
 			anim.SetTrigger("Dead");
 
 			StopAllCoroutines();
@@ -140,8 +140,8 @@ public class Enemy : MonoBehaviour {
 				// Linecast stops at the first collider, so shooting happens only when the player
 				// is that first hit.
 				if (hit.transform.tag == "Player") {
-					// Every shot first spends from the shared threat budget.
-					if (AIManager.Instance.AllowAttack(gunScript.threat)) {
+					// A shot waits for the gun's fire rate, then spends from the shared threat budget.
+					if (gunScript.CanShoot() && AIManager.Instance.AllowAttack(gunScript.threat)) {
 						Debug.DrawLine(gunScript.transform.position, Player.Instance.transform.position, Color.red, 3f);
 						gunScript.Shoot();
 					}

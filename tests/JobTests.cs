@@ -102,6 +102,7 @@ public class JobTests {
 	[Fact]
 	public void EnemyHitAndDeath() {
 		Enemy enemy = Program.enemies[0];
+		enemy.hp = 2;
 		enemy.SendMessage("Hit", 1, SendMessageOptions.DontRequireReceiver);
 		Assert.True(enemy.enabled);
 		enemy.SendMessage("Hit", 1, SendMessageOptions.DontRequireReceiver);
@@ -109,7 +110,7 @@ public class JobTests {
 		Assert.False(enemy.enabled || enemy.GetComponent<UnityEngine.AI.NavMeshAgent>().enabled || enemy.GetComponent<Collider>().enabled);
 		string at = enemy.transform.position.ToString();
 		Run("wait 30");
-		Has("enemy 0 " + at + " hp -1 dead");
+		Has("enemy 0 " + at + " hp 0 dead");
 	}
 
 	[Fact]
