@@ -186,7 +186,7 @@ public class JobTests {
 	public void HintReleasedWhenThePlayerReachesIt() {
 		player.canDie = false;
 		Run("wait 30");
-		PointAt(new Vector3(-6, 1.2f, 14));
+		PointAt(new Vector3(-6, -20, 14));
 		Run("touch 0 1 100", "wait 30");
 		Assert.Equal(new[] { "Hint", "HintTaken", "HintTaken", "Hint" }, AIManager.Instance.hints.ConvertAll(h => h.tag));
 	}
