@@ -30,9 +30,9 @@ public class DefaultBullet : MonoBehaviour {
 
 	void OnCollisionEnter(Collision collision) {
 		// Skips contacts once the bullet is despawned, so it does not deal damage again.
-		if (transform.gameObject.activeInHierarchy) {
+		if (gameObject.activeInHierarchy) {
 			collision.transform.SendMessage("Hit", damage, SendMessageOptions.DontRequireReceiver);
-			PathologicalGames.PoolManager.Pools["BulletPool"].Despawn(transform);
+			PoolManager.Pools["BulletPool"].Despawn(transform);
 		}
 	}
 }

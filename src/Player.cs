@@ -219,7 +219,7 @@ public class Player : MonoBehaviour {
 			Debug.Log("Adding to inventory slot" + slot + ": " + go);
 			inventoryObjects[slot] = go;
 			switch(script.type){
-				case global::Item.ItemType.ammo:
+				case Item.ItemType.ammo:
 					ammoTypes.Add(script.typeId);
 				break;
 			}
@@ -246,12 +246,12 @@ public class Player : MonoBehaviour {
 		}
 		Item script = inventoryObjects[slot].GetComponent<Item>();
 		switch(script.type){
-			case global::Item.ItemType.gun:
+			case Item.ItemType.gun:
 				if(playerGun.currentGun == script.GetComponent<Gun>()){
 					SetCurrentGun(defaultGun);
 				}
 			break;
-			case global::Item.ItemType.ammo:
+			case Item.ItemType.ammo:
 				// Removes one occurrence, so a gun stays usable while any ammo of its type
 				// remains.
 				ammoTypes.Remove(script.typeId);
@@ -281,7 +281,7 @@ public class Player : MonoBehaviour {
             }
  			RemoveFromInventory(slot, false);
 			newItem.transform.parent = null;
-			newItem.gameObject.SetActive(false);
+			newItem.SetActive(false);
 			AddToInventory(slot, newItem);
 			newItem = null;
 			ToggleInventory();
@@ -290,7 +290,7 @@ public class Player : MonoBehaviour {
 			}
 		} else {
 			switch(inventoryObjects[slot].GetComponent<Item>().type){
-				case global::Item.ItemType.gun:
+				case Item.ItemType.gun:
 					AudioManager.Instance.PlaySound("UIClick", inventory.transform.position);
 					SetCurrentGun(inventoryObjects[slot]);
 				break;
