@@ -169,7 +169,7 @@ public class Player : MonoBehaviour {
 		for(int i = 0; i < objectControllers.Length; i++){
 			objectControllers[i].SetGazedAt(false);
 		}
-		for(int i = 0; i < 6;i++){
+		for(int i = 0; i < maxInventorySpace;i++){
 			inventorySlotRenderers[i].enabled = i < inventoryObjects.Count;
 		}
 		// Flattened head direction keeps the panel upright, 0.5 units in front, whatever the head
@@ -186,7 +186,7 @@ public class Player : MonoBehaviour {
 	public void OpenNewItemInventory(GameObject go){
 		// Ignored while another pending item is waiting.
 		if(newItem == null){
-			if(inventoryObjects.Count < 6){
+			if(inventoryObjects.Count < maxInventorySpace){
 				// The crate is found before AddToInventory reparents the item to a slot. After
 				// reparenting, the item survives the delayed Destroy of the crate.
 				GameObject lootBox = null;
