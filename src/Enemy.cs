@@ -60,12 +60,12 @@ public class Enemy : MonoBehaviour {
 			float angle = Vector3.Angle(facing, lastFacing);
 			// Degrees turned per second. Dividing by agent.angularSpeed gives the share of the
 			// full turn rate.
-			float anim_isRolling = (angle / Time.deltaTime);
+			float turnRate = angle / Time.deltaTime;
 			lastFacing = facing;
 
 			// Speed squared over 16: 4 units/s gives 1, and 2 units/s gives 0.25.
 			float anim_Speed = (agent.velocity.sqrMagnitude / (4.0f * 4.0f)) * speedMultiplier;
-			float speedTrans = Mathf.Max(anim_Speed, anim_isRolling / agent.angularSpeed);
+			float speedTrans = Mathf.Max(anim_Speed, turnRate / agent.angularSpeed);
 
 			anim.SetFloat("Speed", speedTrans);
 			// While moving, the animation plays at no less than half speed.

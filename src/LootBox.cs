@@ -16,9 +16,9 @@ public class LootBox : MonoBehaviour {
 		startPos = transform.position;
 		audioSource = GetComponent<AudioSource>();
 
-		GameObject t = Instantiate(lootPrefab, transform.position, transform.rotation);
+		GameObject loot = Instantiate(lootPrefab, transform.position, transform.rotation);
 		// Parented so the loot shakes along with the box.
-		t.transform.parent = transform;
+		loot.transform.parent = transform;
 	}
 
 	void Update() {
