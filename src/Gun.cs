@@ -12,7 +12,7 @@ public class Gun : MonoBehaviour {
 	}
 
 	public virtual void Shoot() {
-		AudioManager.Instance.PlaySound(bulletName, tip.position, 1f, 1f);
+		AudioManager.Instance.PlaySound(bulletName, tip.position);
 		// CanShoot turns true again fireRate seconds after this shot.
 		fireTimer = Time.time + fireRate;
 		// bulletName names both the sound and the pooled prefab.
